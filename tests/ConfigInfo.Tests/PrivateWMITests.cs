@@ -46,6 +46,17 @@ namespace ConfigInfo.Tests
         }
     }
 
+    public class ErrorCodeTests
+    {
+        [Fact]
+        public void CodesOutsideTheTableAreInvalid()
+        {
+            Assert.Equal("21h: Invalid theft recovery key", PrivateWMI.GetErrorCode(0x21));
+            Assert.Equal("Invalid Private WMI error code", PrivateWMI.GetErrorCode(0x34));
+            Assert.Equal("Invalid Private WMI error code", PrivateWMI.GetErrorCode(0x10001));
+        }
+    }
+
     public class PrivateWMICmdsTests
     {
         public PrivateWMICmdsTests()

@@ -8,7 +8,8 @@ namespace ConfigInfo.Utils
 {
     /// <summary>
     /// Wraps one raw EDID block read from the registry. Properties read fixed byte offsets up to
-    /// 22, so the array must hold at least 23 bytes or the getters throw.
+    /// 22, and ModelName the descriptors up to byte 125, so the array must hold the whole 128-byte
+    /// block or the getters throw.
     /// </summary>
     public class EDIDInfo
     {
@@ -76,7 +77,22 @@ namespace ConfigInfo.Utils
 
         public string ModelName
         {
-            get { return ""; }
+            get
+            {
+                // The name sits in one of the 18-byte descriptors at bytes 54, 72, 90 and 108: a
+                // display descriptor (bytes 0 to 2 zero) tagged 0xFC at byte 3 holds up to 13 ASCII
+                // bytes from byte 5, ended by 0x0A and padded with spaces.
+                for (int offset = 54; offset <= 108; offset += 18)
+                {
+                    if (_EDIDData[offset] == 0 && _EDIDData[offset + 1] == 0 && _EDIDData[offset + 2] == 0 && _EDIDData[offset + 3] == 0xFC)
+                    {
+                        string name = Encoding.ASCII.GetString(_EDIDData, offset + 5, 13);
+                        int end = name.IndexOf('\n');
+                        return (end < 0 ? name : name.Substring(0, end)).TrimEnd(' ');
+                    }
+                }
+                return "";
+            }
         }
 
         public string SerialNumber

@@ -478,8 +478,8 @@ namespace ConfigInfo.WMI
         /// <returns>User-friendly error message</returns>
         public static string GetErrorCode(UInt32 Code)
         {
-            // The range check compares only the low 16 bits of Code against the table length.
-            if ((UInt16)Code >= ErrorCodes.Length)
+            // The range check compares the whole Code against the table length.
+            if (Code >= ErrorCodes.Length)
             {
                 return "Invalid Private WMI error code";
             }

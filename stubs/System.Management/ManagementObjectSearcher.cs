@@ -142,7 +142,7 @@ namespace System.Management
     }
 
     /// <summary>
-    /// The repository keeps one namespace, so a scope only records its options.
+    /// The repository keeps one namespace, so a scope is ignored.
     /// </summary>
     public class ManagementScope
     {

@@ -1,7 +1,7 @@
 // Stand-in for the WMI service, which these machines lack: an in-memory repository behind the
 // System.Management calls that ConfigInfo makes. The host (a test) fills it through the real
 // API's own calls (ManagementClass.CreateInstance, the indexer, Put) and answers method calls
-// through SetMethod, the one member that the real assembly does not have.
+// through WmiHost, the one class that the real assembly does not have.
 using System.Collections.Generic;
 
 namespace System.Management

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using ConfigInfo.Utils;
 using Xunit;
 
 namespace ConfigInfo.Tests
@@ -10,18 +8,15 @@ namespace ConfigInfo.Tests
         [Fact]
         public void SummaryLinesAreAlignedAndUnderlined()
         {
-            string path = Path.GetTempFileName();
-            using (Output log = new Output(path))
+            string[] lines = Summary.Write(log =>
             {
                 log.Title("Log v1");
                 log.Header("Win32_BIOS");
                 log.FieldValue("OS", "Windows");
                 log.Justify = 6;
                 log.FieldValue("Wi-Fi", new List<string> { "On", "Enabled" });
-            }
+            });
 
-            string[] lines = File.ReadAllLines(path);
-            File.Delete(path);
             Assert.Equal(new[] {
                 "------", "Log v1", "------", "",
                 "Win32_BIOS", "==========",

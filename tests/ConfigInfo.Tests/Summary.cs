@@ -39,7 +39,7 @@ namespace ConfigInfo.Tests
         /// <summary>
         /// Puts an instance of the class; properties alternate name and value.
         /// </summary>
-        public static ManagementObject Put(ManagementClass wmiClass, params object[] properties)
+        public static void Put(ManagementClass wmiClass, params object[] properties)
         {
             ManagementObject instance = wmiClass.CreateInstance();
             for (int i = 0; i < properties.Length; i += 2)
@@ -47,12 +47,11 @@ namespace ConfigInfo.Tests
                 instance[(string)properties[i]] = properties[i + 1];
             }
             instance.Put();
-            return instance;
         }
 
-        public static ManagementObject Put(string className, params object[] properties)
+        public static void Put(string className, params object[] properties)
         {
-            return Put(new ManagementClass(className), properties);
+            Put(new ManagementClass(className), properties);
         }
 
         /// <summary>

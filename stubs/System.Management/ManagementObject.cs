@@ -58,10 +58,9 @@ namespace System.Management
         /// Stores the object in the repository: an instance under its class and superclasses, a
         /// class as a known class without instances.
         /// </summary>
-        public ManagementPath Put()
+        public void Put()
         {
             WmiHost.Put(this, this is ManagementClass);
-            return new ManagementPath(ClassName);
         }
 
         /// <summary>
@@ -137,16 +136,6 @@ namespace System.Management
             derivation.Insert(0, newClassName);
             return new ManagementClass(derivation.ToArray());
         }
-    }
-
-    public class ManagementPath
-    {
-        public ManagementPath(string path)
-        {
-            Path = path;
-        }
-
-        public string Path { get; set; }
     }
 
     public class ObjectGetOptions

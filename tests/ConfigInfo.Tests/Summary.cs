@@ -62,9 +62,8 @@ namespace ConfigInfo.Tests
         {
             StringBuilder calls = new StringBuilder();
             Put("hpqBIntM", "InstanceName", "ACPI\\PNP0C14\\0_0");
-            foreach (string name in new[] { "hpqBIOSInt0", "hpqBIOSInt4", "hpqBIOSInt128", "hpqBIOSInt1024", "hpqBIOSInt4096" })
+            foreach (string methodName in new[] { "hpqBIOSInt0", "hpqBIOSInt4", "hpqBIOSInt128", "hpqBIOSInt1024", "hpqBIOSInt4096" })
             {
-                string methodName = name;
                 WmiHost.SetMethod("hpqBIntM", methodName, delegate (ManagementObject target, ManagementBaseObject inParameters)
                 {
                     ManagementBaseObject inData = (ManagementBaseObject)inParameters["InData"];

@@ -280,9 +280,8 @@ namespace ConfigInfo
         {
             get
             {
-                // Invisible items always count as selected, whatever the box shows; visible ones
-                // count only when App.MakeZIP is set.
-                return (_Selected && App.MakeZIP) ||
+                // Invisible items always count as selected, whatever the box shows.
+                return _Selected ||
                         (!_Visible);
             }
         }

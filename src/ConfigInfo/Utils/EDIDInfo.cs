@@ -157,6 +157,7 @@ namespace ConfigInfo.Utils
                 // Saved first because the inner Enumerate calls overwrite _DisplayDevice,
                 // including DeviceName.
                 string DevName = _DisplayDevice.DeviceName;
+                _AdapterName = DevName;
                 j = 0;
                 while (!done && DisplayDevices.Enumerate(DevName, j++, ref _DisplayDevice))
                 {
@@ -179,8 +180,9 @@ namespace ConfigInfo.Utils
         #region public methods
         public string adapterDeviceID
         {
-            get { return _DisplayDevice.DeviceName; }
+            get { return _AdapterName; }
         }
+        string _AdapterName;
 
         public Display.DisplayDevices.DISPLAY_DEVICE _DisplayDevice = new Display.DisplayDevices.DISPLAY_DEVICE();
 
@@ -229,8 +231,7 @@ namespace ConfigInfo.Utils
         
         /// <summary>
         /// Compares "HardwareID\Driver" from the registry, ignoring case, with the DeviceID from
-        /// display enumeration. A missing Driver value throws, and the catch in GetEDIDInfo then
-        /// ends the scan with the monitors collected so far.
+        /// display enumeration. A missing Driver value reads as empty, so that key does not match.
         /// </summary>
         private bool HasMatchingDeviceID(Microsoft.Win32.RegistryKey regKey)
         {
@@ -240,7 +241,7 @@ namespace ConfigInfo.Utils
             StringBuilder devID = new StringBuilder(HardwareID(regKey));
             if (devID.Length == 0)
                 return false;
-            devID.Append("\\" + regKey.GetValue("Driver").ToString());
+            devID.Append("\\" + regKey.GetValue("Driver", "").ToString());
             return string.Compare(_DisplayDevice.DeviceID, devID.ToString(), true) == 0;
         }
 
@@ -343,7 +344,7 @@ namespace ConfigInfo.Utils
 
                 public ushort dmSpecVersion;
                 ushort dmDriverVersion;
-                ushort dmSize;
+                public ushort dmSize;
                 ushort dmDriverExtra;
                 uint dmFields;
                 int dmPositionX;
@@ -392,6 +393,7 @@ namespace ConfigInfo.Utils
                 // With a null device name, the call reads the display device the calling thread
                 // runs on. If it fails, _valid stays false and the fields stay zero, so the
                 // properties return 0.
+                _devMode.dmSize = (ushort)Marshal.SizeOf(typeof(DEVMODE));
                 _valid = EnumDisplaySettings(null, ModeNum, ref _devMode);
             }
 
@@ -452,7 +454,7 @@ namespace ConfigInfo.Utils
                 MultiDriver = 0x2,
                 PrimaryDevice = 0x4,
                 MirroringDriver = 0x8,
-                VGACompatible = 0x16,
+                VGACompatible = 0x10,
                 Removable = 0x20,
                 ModesPruned = 0x8000000,
                 Remote = 0x4000000,

@@ -26,8 +26,8 @@ namespace ConfigInfo.Utils
 
         public void Title(string Str)
         {
+            Str = Str.Trim();
             string underline = new string('-', Str.Length);
-            Str.Trim();
             WriteLine(underline);
             WriteLine(Str);
             WriteLine(underline);
@@ -36,14 +36,14 @@ namespace ConfigInfo.Utils
 
         public void Header(string Str)
         {
-            Str.Trim();
+            Str = Str.Trim();
             WriteLine(Str);
             WriteLine(new string('=', Str.Length));
         }
 
         public void Section(string Str)
         {
-            Str.Trim();
+            Str = Str.Trim();
             string indent = new string(' ', IndentSize);
             WriteLine(indent + Str);
             WriteLine(indent + new string('-', Str.Length));

@@ -244,6 +244,7 @@ namespace ConfigInfo.WMI
             byte[] InData;
             byte[] OutData;
             uint ReturnCode;
+            string OutSig;
 
             // All values tested below are uint values
             if (UInt32.TryParse(CmdType, out uCmdType) == true)
@@ -260,9 +261,9 @@ namespace ConfigInfo.WMI
                             if (string.IsNullOrEmpty(Bitmask) || (UInt32.TryParse(Bitmask, out BitMaskULong) == true))
                             {
                                 // The result byte is read at OutData[Offset], so the offset must
-                                // fall inside the requested buffer. This also rejects a buffer
-                                // size of 0.
-                                if (OffsetULong < BuffSizeULong)
+                                // fall inside the requested buffer, which the largest interface
+                                // holds at 4096 bytes. This also rejects a buffer size of 0.
+                                if (OffsetULong < BuffSizeULong && BuffSizeULong <= 4096)
                                 {
                                     // Only commands allowed here are sent, because no input data
                                     // is ever supplied. Any Read type passes, Write and Flash fall
@@ -319,10 +320,10 @@ namespace ConfigInfo.WMI
                                     OutData = new byte[BuffSizeULong];
 
                                     // Execute command
-                                    ReturnCode = PrivateWMI.ExecuteMethod(uCommand, uCmdType, InData, ref OutData);
+                                    ReturnCode = PrivateWMI.ExecuteMethod(uCommand, uCmdType, InData, ref OutData, out OutSig);
 
                                     // Check result
-                                    if (Valid = (ReturnCode == 0))
+                                    if (Valid = (ReturnCode == 0 && string.Compare(OutSig, "PASS") == 0))
                                     {
                                         // Extract the masked value at the requested offset
                                         Result = (OutData[OffsetULong] & BitMaskULong);
@@ -344,8 +345,8 @@ namespace ConfigInfo.WMI
                 }
             }
 
-            // This is false for every rejected argument and for any nonzero return code. Result is
-            // written only when this is true.
+            // This is false for every rejected argument, for any nonzero return code and for any
+            // signature other than "PASS". Result is written only when this is true.
             return Valid;
         }
 

@@ -339,9 +339,9 @@ namespace ConfigInfo.Utils
                 {
                     log.FieldValue("Manufacture Date", edid.Data[0].ManufactureDate);
                 }
-                // The resolution is logged for settings built with -1, independent of which
+                // The resolution is logged for the current settings, independent of which
                 // monitor's EDID was shown.
-                Display.DisplaySettings settings = new Display.DisplaySettings(-1);
+                Display.DisplaySettings settings = new Display.DisplaySettings(Display.DisplaySettings.ENUM_CURRENT_SETTINGS);
                 log.FieldValue("Resolution", settings.ToString());
             }
         }

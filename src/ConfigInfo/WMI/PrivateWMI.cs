@@ -239,7 +239,7 @@ namespace ConfigInfo.WMI
             bool Valid = false;
             // These are the defaults when an optional string is null or empty: the Read command, a
             // 4-byte buffer, offset 0 and mask 1. The result is then the lowest bit of byte 0.
-            uint uCommand = 1, uCmdType, BuffSizeULong = 4, OffsetULong = 0;
+            uint uCommand = (uint)Cmd.Read, uCmdType, BuffSizeULong = 4, OffsetULong = 0;
             uint BitMaskULong = 1;
             byte[] InData;
             byte[] OutData;
@@ -309,7 +309,7 @@ namespace ConfigInfo.WMI
                                         default:
                                             return Valid;
 
-                                        case 1:
+                                        case (uint)Cmd.Read:
                                             break;
                                     }
 

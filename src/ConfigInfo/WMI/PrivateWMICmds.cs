@@ -88,7 +88,7 @@ namespace ConfigInfo.WMI
             byte[] outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.DisplayDevices_01].outsize)];
             // The call succeeds only when the error code is 0 and the returned signature is
             // exactly "PASS". Anything else leaves every out string empty.
-            uint nError = PrivateWMI.ExecuteMethod(1, (uint)ReadWriteType.DisplayDevices_01, inParams, ref outParams, out OutSig);
+            uint nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.DisplayDevices_01, inParams, ref outParams, out OutSig);
             if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
             {
                 strState = "";
@@ -145,7 +145,7 @@ namespace ConfigInfo.WMI
             byte[] inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WarrantyStartDate_10].insize)];
             byte[] outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WarrantyStartDate_10].outsize)];
             WarrantyDate = "";
-            uint nError = PrivateWMI.ExecuteMethod(1, (uint)ReadWriteType.WarrantyStartDate_10, inParams, ref outParams, out OutSig);
+            uint nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.WarrantyStartDate_10, inParams, ref outParams, out OutSig);
             if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
             {
                 // Counts leading zero bytes among the first 8. If there are six or more, the date
@@ -205,7 +205,7 @@ namespace ConfigInfo.WMI
                     byte[] inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.FeaturesReporting_0D].insize)];
                     byte[] outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.FeaturesReporting_0D].outsize)];
                     // Bit 0x10 of byte 0 in the features report marks the BIOS2009 interface.
-                    uint nError = PrivateWMI.ExecuteMethod(1, (uint)ReadWriteType.FeaturesReporting_0D, inParams, ref outParams, out OutSig);
+                    uint nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.FeaturesReporting_0D, inParams, ref outParams, out OutSig);
                     if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
                     {
                         _bios2009 = ((outParams[0] & BIOS2009Flag ) != 0 )? true: false;
@@ -345,7 +345,7 @@ namespace ConfigInfo.WMI
                  */
                 inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessStatus_05].insize)];
                 outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessStatus_05].outsize)];
-                nError = PrivateWMI.ExecuteMethod(1, (uint)ReadWriteType.WirelessStatus_05, inParams, ref outParams, out OutSig);
+                nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.WirelessStatus_05, inParams, ref outParams, out OutSig);
                 if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
                 {
                     /*
@@ -376,7 +376,7 @@ namespace ConfigInfo.WMI
                  */
                 inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessDeviceInfo_1B].insize)];
                 outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessDeviceInfo_1B].outsize)];
-                nError = PrivateWMI.ExecuteMethod(1, (uint)ReadWriteType.WirelessDeviceInfo_1B, inParams, ref outParams, out OutSig);
+                nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.WirelessDeviceInfo_1B, inParams, ref outParams, out OutSig);
                 if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
                 {
                     BitVector32 tempVal = new BitVector32(0);

@@ -208,7 +208,7 @@ namespace ConfigInfo {
             }
             catch (Exception) {
                 // Any other failure returns 65535.
-                exitCode = (int)UInt16.MaxValue;
+                exitCode = UInt16.MaxValue;
             }
             return exitCode;
         }

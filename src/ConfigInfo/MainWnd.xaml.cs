@@ -28,9 +28,7 @@ namespace ConfigInfo
         {
             this.InitializeComponent();
             Version ver = Assembly.GetExecutingAssembly().GetName().Version;
-            string mycaption = this.Title.ToString();
-            mycaption += " v" + ver.Major.ToString() + "." + ver.Minor.ToString() + "." + ver.Build.ToString();
-            Title = mycaption;
+            Title += " v" + ver.Major + "." + ver.Minor + "." + ver.Build;
 
             AddLogItems();
 

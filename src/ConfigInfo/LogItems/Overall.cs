@@ -7,14 +7,14 @@ namespace ConfigInfo.LogItems
     {
         private static string _OverallLogFilename = "ConfigInfo.log";
         private static string logPath =
-            System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData),
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                                     _OverallLogFilename);
 
         /// <summary>
         /// Path.Combine with an empty first part returns just the file name, so the XML is looked
         /// up relative to the current working directory.
         /// </summary>
-        private static string WMIXMLFile = System.IO.Path.Combine("", "ConfigInfo.XML");
+        private static string WMIXMLFile = Path.Combine("", "ConfigInfo.XML");
         public Overall()
         {
             _Name = "Overall Summary";
@@ -27,7 +27,7 @@ namespace ConfigInfo.LogItems
         /// </summary>
         public static void OpenConfigInfoLog()
         {
-            if (System.IO.File.Exists(logPath))
+            if (File.Exists(logPath))
             {
                 System.Diagnostics.Process.Start("NOTEPAD.EXE", "\"" + logPath + "\"");
             }
@@ -41,7 +41,7 @@ namespace ConfigInfo.LogItems
             wmiHistoryLog.Close();
             // Overwrites the previous copy under LocalApplicationData, so OpenConfigInfoLog always
             // shows the latest run.
-            System.IO.File.Copy(WMIHistoryLogFile, logPath, true);
+            File.Copy(WMIHistoryLogFile, logPath, true);
         }
 
 

@@ -6,7 +6,7 @@ namespace ConfigInfo.LogItems
     class PlugAndPlay:LogItem
     {
 
-        private static string _PNPLogFolder = Path.Combine(System.Environment.GetEnvironmentVariable("SystemRoot"),"inf");
+        private static string _PNPLogFolder = Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"),"inf");
         private static string _PNPLogFile = "setupapi.dev.log";
 
         public PlugAndPlay()
@@ -20,7 +20,7 @@ namespace ConfigInfo.LogItems
         /// </summary>
         public override bool IsAvailable()
         {
-            return System.IO.File.Exists(System.IO.Path.Combine(_PNPLogFolder, _PNPLogFile));
+            return File.Exists(Path.Combine(_PNPLogFolder, _PNPLogFile));
         }
 
         public override void DoWork(Logger logger)

@@ -13,10 +13,10 @@ namespace ConfigInfo.LogItems
         /// used.
         /// </summary>
         private static string srcAppData =
-                            Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                             "HPQLOG");
         private static string srcCommonAppData =
-                            Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                             "HPQLOG");
         private static string searchPattern = "*";
 

@@ -17,7 +17,7 @@ namespace ConfigInfo.LogItems
 		#endregion
 		
 		#region Member Data
-        string _SrcFolderXP = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles),
+        string _SrcFolderXP = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles),
                                                     @"Synaptics\SynTP");
         /// <summary>
         /// Personal is the user's Documents folder. Vista and later look for the logs here, and

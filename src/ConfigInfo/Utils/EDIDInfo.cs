@@ -127,7 +127,7 @@ namespace ConfigInfo.Utils
             get
             {
                 //Diagonal in centimetres converted to inches, rounded to 7 decimals
-                double diagonalCm = Math.Sqrt((float)(MaxHorizontalImage * MaxHorizontalImage) + (float)(MaxVerticalImage * MaxVerticalImage));
+                double diagonalCm = Math.Sqrt(MaxHorizontalImage * MaxHorizontalImage + MaxVerticalImage * MaxVerticalImage);
                 // Multiplying by 3937008 and dividing by 1e7 converts cm to inches and rounds half
                 // up to 7 decimals. A 40 x 30 cm image has a 50 cm diagonal, which gives 19.68504.
                 return Math.Floor(diagonalCm * 3937008.0 + .5) / 10000000.0;
@@ -184,7 +184,7 @@ namespace ConfigInfo.Utils
         }
         string _AdapterName;
 
-        public Display.DisplayDevices.DISPLAY_DEVICE _DisplayDevice = new Display.DisplayDevices.DISPLAY_DEVICE();
+        public DisplayDevices.DISPLAY_DEVICE _DisplayDevice = new DisplayDevices.DISPLAY_DEVICE();
 
         #endregion
 
@@ -419,7 +419,7 @@ namespace ConfigInfo.Utils
 
             public override string ToString()
             {
-                return string.Format("{0} x {1} ({2} Bit, {3} Hz) {4} degrees", new object[] { Width, Height, BitsPerPixel, Frequency, Orientation });
+                return string.Format("{0} x {1} ({2} Bit, {3} Hz) {4} degrees", Width, Height, BitsPerPixel, Frequency, Orientation);
             }
 
             public int Orientation

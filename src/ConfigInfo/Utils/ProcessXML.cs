@@ -75,7 +75,7 @@ namespace ConfigInfo.Utils
         /// </summary>
         public bool Process (string cfgXML, Output log)
         {
-            Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             Version  version = assembly.GetName().Version;
 
             // The title always carries the assembly version as major.minor.build, even when the
@@ -101,7 +101,7 @@ namespace ConfigInfo.Utils
                     {
                         if (String.Compare (rootItem.Name, xmlClass, true) == 0)
                         {
-                            ConfigInfo.WMI.StdWMI.ProcessClass (rootItem, log);
+                            StdWMI.ProcessClass (rootItem, log);
                         }
                         else if (String.Compare (rootItem.Name, xmlCustom, true) == 0)
                         {
@@ -202,7 +202,7 @@ namespace ConfigInfo.Utils
                     if (String.Compare(node.Name, xmlPvtcmd, true) == 0)
                     {
                         uint Result = 0;
-                        ProcessXML.WMIPvtProperty cmd = new ProcessXML.WMIPvtProperty(node.Attributes);
+                        WMIPvtProperty cmd = new WMIPvtProperty(node.Attributes);
                         // Nothing is written when the private command fails, so a failing setting
                         // leaves no line rather than an error line.
                         if (PrivateWMI.XmlExecuteMethod(cmd.Command, cmd.CmdType, cmd.BuffSize, cmd.Offset, cmd.Bitmask, ref Result))

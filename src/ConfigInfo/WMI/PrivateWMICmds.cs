@@ -84,8 +84,8 @@ namespace ConfigInfo.WMI
         {
             // The buffer sizes come from the read-type table, so the indexes read from outParams
             // below assume the table gives at least 3 output bytes.
-            byte[] inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.DisplayDevices_01].insize)];
-            byte[] outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.DisplayDevices_01].outsize)];
+            byte[] inParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.DisplayDevices_01].insize];
+            byte[] outParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.DisplayDevices_01].outsize];
             // The call succeeds only when the error code is 0 and the returned signature is
             // exactly "PASS". Anything else leaves every out string empty.
             uint nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.DisplayDevices_01, inParams, ref outParams, out OutSig);
@@ -142,8 +142,8 @@ namespace ConfigInfo.WMI
         {
             int j = 0;
 
-            byte[] inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WarrantyStartDate_10].insize)];
-            byte[] outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WarrantyStartDate_10].outsize)];
+            byte[] inParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WarrantyStartDate_10].insize];
+            byte[] outParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WarrantyStartDate_10].outsize];
             WarrantyDate = "";
             uint nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.WarrantyStartDate_10, inParams, ref outParams, out OutSig);
             if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
@@ -202,13 +202,13 @@ namespace ConfigInfo.WMI
             {
                 if (!_bios2009.HasValue)
                 {
-                    byte[] inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.FeaturesReporting_0D].insize)];
-                    byte[] outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.FeaturesReporting_0D].outsize)];
+                    byte[] inParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.FeaturesReporting_0D].insize];
+                    byte[] outParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.FeaturesReporting_0D].outsize];
                     // Bit 0x10 of byte 0 in the features report marks the BIOS2009 interface.
                     uint nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.FeaturesReporting_0D, inParams, ref outParams, out OutSig);
                     if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
                     {
-                        _bios2009 = ((outParams[0] & BIOS2009Flag ) != 0 )? true: false;
+                        _bios2009 = (outParams[0] & BIOS2009Flag) != 0;
                     }
                     else
                     {
@@ -343,8 +343,8 @@ namespace ConfigInfo.WMI
                 /*
                  * Try wireless device status for BIOS 2009
                  */
-                inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessStatus_05].insize)];
-                outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessStatus_05].outsize)];
+                inParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessStatus_05].insize];
+                outParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessStatus_05].outsize];
                 nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.WirelessStatus_05, inParams, ref outParams, out OutSig);
                 if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
                 {
@@ -374,8 +374,8 @@ namespace ConfigInfo.WMI
                 /*
                  * Try wireless device status for BIOS 2010
                  */
-                inParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessDeviceInfo_1B].insize)];
-                outParams = new byte[(int)(PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessDeviceInfo_1B].outsize)];
+                inParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessDeviceInfo_1B].insize];
+                outParams = new byte[PrivateWMI.PvtReadTypes[(uint)ReadWriteType.WirelessDeviceInfo_1B].outsize];
                 nError = PrivateWMI.ExecuteMethod((uint)PrivateWMI.Cmd.Read, (uint)ReadWriteType.WirelessDeviceInfo_1B, inParams, ref outParams, out OutSig);
                 if (nError == 0 && string.Compare(OutSig, "PASS") == 0)
                 {

@@ -95,7 +95,7 @@ using Microsoft.Win32;
         /// </summary>
         /// <param name="node">The node containing the class attributes.</param>
         /// <param name="log">The output buffer to display the results.</param>
-        public static void ProcessClass(XmlNode node, ConfigInfo.Utils.Output log)
+        public static void ProcessClass(XmlNode node, Output log)
         {
             // The class element supplies the WMI class name, an optional display alias that falls
             // back to the name, and an optional key/cond/value filter on instances.
@@ -448,8 +448,8 @@ using Microsoft.Win32;
             for (int i = 0; i < nLen; i++)
             {
                 strIn2 += (char)int.Parse(strASCII.Substring(i * 2, 2),
-                (System.Globalization.NumberStyles.AllowTrailingWhite |
-                System.Globalization.NumberStyles.AllowHexSpecifier));
+                (NumberStyles.AllowTrailingWhite |
+                NumberStyles.AllowHexSpecifier));
             }
 
             // Each pair of characters is swapped. For example, hex "3231" decodes to "21" and is
@@ -485,7 +485,7 @@ using Microsoft.Win32;
 		public static bool IsAtLeastWinVista()
 		{   // It's too simple, but we are not sure whether XP is the only Windows to lesser version.
 			// Windows versions with a major version of 6 or higher are treated as Vista or later.
-			return Environment.OSVersion.Version.Major >= 6 ? true: false;
+			return Environment.OSVersion.Version.Major >= 6;
 		}
     }
 }

@@ -119,9 +119,9 @@ namespace ConfigInfo
             {
                 item.IsChecked = false;
             }
-            foreach (LogItem _Item in _LogItems)
+            foreach (LogItem logItem in _LogItems)
             {
-                _Item.OnUnselectAll();
+                logItem.OnUnselectAll();
             }
 
         }
@@ -155,11 +155,11 @@ namespace ConfigInfo
             // checkbox.
             _LogItems = LogItem.InstantiateLogItems(this);
 
-            foreach (LogItem _Item in _LogItems)
+            foreach (LogItem logItem in _LogItems)
             {
-                if (_Item.Visible)
+                if (logItem.Visible)
                 {
-                    lbLogs.Items.Add(_Item.CreateCheckBoxUI());
+                    lbLogs.Items.Add(logItem.CreateCheckBoxUI());
                 }
             }
         }
@@ -168,10 +168,10 @@ namespace ConfigInfo
         {
             // ShowDialog blocks until the progress window closes; only then is the summary log
             // opened and this window closed.
-            ProgressWnd _ProgressWnd = new ProgressWnd(_LogItems);
-            _ProgressWnd.Title = Title;
-            _ProgressWnd.Owner = this;
-            _ProgressWnd.ShowDialog();
+            ProgressWnd progressWnd = new ProgressWnd(_LogItems);
+            progressWnd.Title = Title;
+            progressWnd.Owner = this;
+            progressWnd.ShowDialog();
 
             if (App.LaunchNotepad == true)
             {

@@ -178,7 +178,7 @@ namespace ConfigInfo.Utils
         #endregion
 
         #region public methods
-        public string adapterDeviceID
+        public string AdapterName
         {
             get { return _AdapterName; }
         }

@@ -398,7 +398,7 @@ namespace ConfigInfo.WMI
             try
             {
                 // This fetches the class with no timeout and with amended qualifiers.
-                ManagementClass ManagementObject = new ManagementClass(WMINameSpace, "hpqBIntM",
+                ManagementClass bIntMClass = new ManagementClass(WMINameSpace, "hpqBIntM",
                     new ObjectGetOptions(null, TimeSpan.MaxValue, true));
 
                 // Set up Input
@@ -413,12 +413,12 @@ namespace ConfigInfo.WMI
                 bData_In["hpqBData"] = InData;
 
                 // Obtain in-parameters for the method
-                ManagementBaseObject inParams = ManagementObject.GetMethodParameters(WMIMethod);
+                ManagementBaseObject inParams = bIntMClass.GetMethodParameters(WMIMethod);
                 // merge the input DATA param into the methodParameters to pass to the lower level function 
                 inParams["InData"] = bData_In;
 
                 // Execute the command, get a list of instances of the WMI interface
-                foreach (ManagementObject bIntM in ManagementObject.GetInstances())
+                foreach (ManagementObject bIntM in bIntMClass.GetInstances())
                 {
                     // The method name comes from the output buffer length only. Length 0 selects
                     // Int0, up to 4 selects Int4, up to 128 selects Int128, and up to 1024 selects

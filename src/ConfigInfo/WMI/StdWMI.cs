@@ -265,13 +265,13 @@ using Microsoft.Win32;
                                         // for drivers.
                                         log.FieldValue(propInfo.Alias, strInfo);
 
-                                        string strInfo1 = "";
-                                        string strInfo2 = "";
+                                        string strProvider = "";
+                                        string strVersion = "";
 
-                                        if (GetFileVersionInfo(strInfo, ref strInfo1, ref strInfo2))
+                                        if (GetFileVersionInfo(strInfo, ref strProvider, ref strVersion))
                                         {
-                                            log.FieldValue("Provider", strInfo1);
-                                            log.FieldValue("Version", strInfo2);
+                                            log.FieldValue("Provider", strProvider);
+                                            log.FieldValue("Version", strVersion);
                                         }
                                         strInfo = null;
                                     }
@@ -440,27 +440,27 @@ using Microsoft.Win32;
                     return strASCII;
                 }
             }
-            string strIn2 = "";
-            string strIn1 = "";
+            string strDecoded = "";
+            string strSwapped = "";
             // An odd trailing hex digit is ignored. If the decoded byte count is odd, the final
             // byte is also dropped by the swap loop.
             int nLen = strASCII.Length / 2;
             for (int i = 0; i < nLen; i++)
             {
-                strIn2 += (char)int.Parse(strASCII.Substring(i * 2, 2),
+                strDecoded += (char)int.Parse(strASCII.Substring(i * 2, 2),
                 (NumberStyles.AllowTrailingWhite |
                 NumberStyles.AllowHexSpecifier));
             }
 
             // Each pair of characters is swapped. For example, hex "3231" decodes to "21" and is
             // then shown as "12".
-            for (int j = 0; j < strIn2.Length - 1; j += 2)
+            for (int j = 0; j < strDecoded.Length - 1; j += 2)
             {
-                strIn1 += strIn2[j + 1];
-                strIn1 += strIn2[j];
+                strSwapped += strDecoded[j + 1];
+                strSwapped += strDecoded[j];
             }
 
-            return strIn1.Trim();
+            return strSwapped.Trim();
         }
         /// <summary>
         /// Gets file version and company name of the referenced file.
